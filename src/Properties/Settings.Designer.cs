@@ -101,6 +101,7 @@ namespace AlleTo.Properties {
 
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.SettingsSerializeAsAttribute(global::System.Configuration.SettingsSerializeAs.Binary)]
         public global::System.Net.CookieCollection LoginCookies {
             get { return ((global::System.Net.CookieCollection)this["LoginCookies"]); }
             set { this["LoginCookies"] = value; }
