@@ -27,7 +27,7 @@ namespace AlleTo.Properties {
             set { this["CloseChannel"] = value; }
         }
 
-        [global::System.Configuration.DefaultSettingValueAttribute("5")]
+        [global::System.Configuration.DefaultSettingValueAttribute("0.5")]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
         [global::System.Configuration.UserScopedSettingAttribute()]
         public double DefaultVolume {
