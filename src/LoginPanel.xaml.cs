@@ -31,7 +31,7 @@ namespace AlleTo {
             System.Threading.ThreadPool.QueueUserWorkItem(state =>
             {
                 CaptchaID = new ConnectionBase(false).Get("http://douban.fm/j/new_captcha");
-                CaptchaID = CaptchaID.Trim(new char[] { '"' });
+                if (CaptchaID != null) CaptchaID = CaptchaID.Trim(new char[] { '"' });
                 CaptchaUrl = "http://douban.fm/misc/captcha?size=m&id=" + CaptchaID;
                 this.Dispatcher.BeginInvoke((Action)(() =>
                 {
