@@ -11,7 +11,8 @@ namespace AlleTo
         public MVWindow()
         {
             InitializeComponent();
-            webBrowser1.Navigate(new Uri(SearchPanel.mvurl, UriKind.Absolute));
+            if (!string.IsNullOrEmpty(SearchPanel.mvurl))
+                webBrowser1.Navigate(new Uri(SearchPanel.mvurl, UriKind.Absolute));
         }
     }
 }
