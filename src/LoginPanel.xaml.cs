@@ -106,6 +106,7 @@ namespace AlleTo {
                             AlleTo.Properties.Settings.Default.UserPassword = "";
                             AlleTo.Properties.Settings.Default.Save();
                         }
+                        ConnectionBase.SaveCookies();
                         HasLoginOn=true;
                         LoginName=logonresult.user_info.name;
                         LoginPlayed= logonresult.user_info.play_record.played;
