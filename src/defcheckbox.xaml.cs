@@ -34,14 +34,14 @@ namespace AlleTo
                 // appears to slide.
                 Storyboard policy = (Storyboard)this.Resources["On2Off"];
                 policy.Begin();
-                label3.Margin = new Thickness(35, 0, 0, 0);
+                label3.Margin = new Thickness(0, 0, 35, 0);
             }
             else
             {
                 isChecked = true;
                 Storyboard policy = (Storyboard)this.Resources["Off2On"];
                 policy.Begin();
-                label3.Margin = new Thickness(0, 0, 35, 0);
+                label3.Margin = new Thickness(35, 0, 0, 0);
             }
         }
     }
