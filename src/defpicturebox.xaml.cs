@@ -34,6 +34,7 @@ namespace AlleTo
                     channelType = 2;
             //传频道信息
             GetSongList.currentchannel = new Channel(channelType, channellist.ChannelLists[(int)this.Tag].channelNo, channellist.ChannelLists[(int)this.Tag].channelName);
+            GenePanel.context = "";
         }
 
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
