@@ -92,12 +92,12 @@ namespace AlleTo
               (
                   (state) =>
                   {
-                      // Fetch only when the screen about to be shown reaches past what the
-                      // requests so far asked for. Each request starts at offset page*4. For
-                      // example, with page=0 and panelpage=0, 2 > 0, so offset 0 is fetched.
-                      // Afterwards page=1, and panelpage=1 gives 4 > 4, so no fetch. Then
-                      // panelpage=2 gives 6 > 4, so offset 4 is fetched.
-                      if ((panelpage + 1) * 2 > page * 4)
+                      // Fetch only when the screen about to be shown needs more profiles than
+                      // are held. Each request starts at offset page*4. For example, with none
+                      // held and panelpage=0, 2 > 0, so offset 0 is fetched. With four held,
+                      // panelpage=1 gives 4 > 4, so no fetch. Then panelpage=2 gives 6 > 4, so
+                      // offset 4 is fetched.
+                      if ((panelpage + 1) * 2 > muggy.MuggyList.Count)
                       {
                           Parameters p = new Parameters();
                           p.Add("s", (page * 4).ToString());
