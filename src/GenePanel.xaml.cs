@@ -279,7 +279,7 @@ namespace AlleTo
             if (muggy.MuggyList.Count < (panelpage + 1) * 2)
                 return;
             panelpage++;
-            if (panelpage == 2)
+            if (panelpage == 1)
                 this.image4.Opacity = 0.6;
             LoadGeneBox();
         }
