@@ -137,16 +137,15 @@ namespace AlleTo
                             else
                             {
                                 LoginPanel.HasLoginOn = true;
-                                // Each count pattern must match. If one does not, its group value
-                                // is empty and int.Parse throws.
+                                // A count whose pattern does not match is shown as 0.
                                 string playedString = Regex.Match(actString, @"<a href=""/mine\?type=played"" target=""_blank"">累积收听<i>(\d+)</i>首</a>", 
                                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                                 string likedString = Regex.Match(actString, @"<a href=""/mine\?type=liked"" target=""_blank"">加红心<i>(\d+)</i>首</a>",
                                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                                 string bannedString = Regex.Match(actString, @"<a href=""/mine\?type=banned"" target=""_blank""><i>(\d+)</i>首不再播放</a>",
                                     RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
-                                LoginPanel.LoginName = usrString; LoginPanel.LoginPlayed = int.Parse(playedString);
-                                LoginPanel.LoginLiked = int.Parse(likedString); LoginPanel.LoginBanned = int.Parse(bannedString);
+                                LoginPanel.LoginName = usrString; int.TryParse(playedString, out LoginPanel.LoginPlayed);
+                                int.TryParse(likedString, out LoginPanel.LoginLiked); int.TryParse(bannedString, out LoginPanel.LoginBanned);
                             }
                         }
                     }
