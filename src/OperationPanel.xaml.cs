@@ -118,7 +118,7 @@ namespace AlleTo
                     {
                         // Only the first match, datas[0], is used. It runs from the login div up
                         // to a closing </ul>.
-                        MatchCollection datas = Regex.Matches(content, "<div class=\"login\">(\\s.*?)*</ul>", RegexOptions.IgnoreCase);
+                        MatchCollection datas = Regex.Matches(content, "<div class=\"login\">(\\s.*?)?</ul>", RegexOptions.IgnoreCase | RegexOptions.Singleline);
                         if (datas.Count == 0)
                         {
                             LoginPanel.HasLoginOn = false;
