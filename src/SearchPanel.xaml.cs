@@ -193,12 +193,12 @@ namespace AlleTo
                                     string musicianinfo = collection[0].Groups[0].Value;
 
                                     // Only the first match counts. If no answer_pic image is
-                                    // found, imgsong is empty and the Uri constructor throws.
+                                    // found, imgsong is empty and no picture is shown.
                                     string imginfo = Regex.Match(musicianinfo, "<img.*?class=\\\"answer_pic\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
                                     string imgsong = Regex.Match(imginfo, ".*?src=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
 
 
-                                    image1.Source = new BitmapImage(new Uri(imgsong, UriKind.Absolute));
+                                    if (imgsong != "") image1.Source = new BitmapImage(new Uri(imgsong, UriKind.Absolute));
 
                                     string tempinfo = Regex.Match(musicianinfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
                                     string tempsong = Regex.Match(tempinfo, ".*?title=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
@@ -269,8 +269,8 @@ namespace AlleTo
                                     string imgsong = Regex.Match(imginfo, ".*?src=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                                     
                                     // Replace swaps every spic in the URL for lpic, not just one
-                                    // path segment.
-                                    image1.Source = new BitmapImage(new Uri(imgsong.Replace("spic","lpic"), UriKind.Absolute));
+                                    // path segment. A row without an image shows no picture.
+                                    if (imgsong != "") image1.Source = new BitmapImage(new Uri(imgsong.Replace("spic","lpic"), UriKind.Absolute));
 
                                     string tempinfo = Regex.Match(albuminfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
                                     string tempsong = Regex.Match(tempinfo, ".*?title=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
