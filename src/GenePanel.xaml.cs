@@ -24,6 +24,10 @@ namespace AlleTo
         private int panelpage = 0;
         private int failcount = 0;
         /// <summary>
+        /// Set by the category labels. The next load empties the list and restarts paging.
+        /// </summary>
+        private bool restart = false;
+        /// <summary>
         /// 0 selects the popular list, 1 the recent list and 2 the page read with Get.
         /// </summary>
         private int cate ;
@@ -58,11 +62,11 @@ namespace AlleTo
             this.image2.Opacity = 0;
             this.image3.Opacity = 0;
             this.cate = 0;
-            // Paging restarts for the new category so requests begin again at offset 0. The list
-            // is cleared before loading, so entries from the old category are not mixed in.
-            page = 0;
+            // Paging restarts for the new category so requests begin again at offset 0. The next
+            // load clears the list before it fetches, so entries from the old category are not
+            // mixed in.
+            restart = true;
             panelpage = 0;
-            muggy.MuggyList.Clear();
             LoadGeneBox();
 
         }
@@ -74,9 +78,8 @@ namespace AlleTo
             this.image2.Opacity = 0.7;
             this.image3.Opacity = 0;
             this.cate = 1;
-            page = 0;
+            restart = true;
             panelpage = 0;
-            muggy.MuggyList.Clear();
             LoadGeneBox();
         }
 
@@ -92,6 +95,20 @@ namespace AlleTo
               (
                   (state) =>
                   {
+                      // The load keeps the screen it was started for. A page turn during it
+                      // starts a load of its own.
+                      int panelpage = this.panelpage;
+                      // Loads run one at a time, so no two fetch the same offset or change the
+                      // list together, and a category switch clears the list only after the load
+                      // before it has added its entries.
+                      lock (muggy)
+                      {
+                      if (restart)
+                      {
+                          restart = false;
+                          page = 0;
+                          muggy.MuggyList.Clear();
+                      }
                       // Fetch only when the screen about to be shown needs more profiles than
                       // are held. Each request starts at offset page*4. For example, with none
                       // held and panelpage=0, 2 > 0, so offset 0 is fetched. With four held,
@@ -157,9 +174,9 @@ namespace AlleTo
                           // together with the boxes shown.
                           radioID1 = geneinfo[panelpage * 2].RadioID;
                           radioID2 = geneinfo[panelpage * 2 + 1].RadioID;
-                          // Invoke blocks until the UI update has run, so panelpage and geneinfo
-                          // are read while this load is still current. Each entry needs at least
-                          // seven SingerName items, or indexing throws.
+                          // Invoke blocks until the UI update has run, so no other load changes
+                          // geneinfo while it is read. Each entry needs at least seven SingerName
+                          // items, or indexing throws.
                           this.Dispatcher.Invoke(new Action(() => 
                           {
                               this.label5.Opacity = 0;
@@ -196,7 +213,7 @@ namespace AlleTo
                           this.defGeneBox2.ButtonClicked -= new DefGeneBox.ButtonClickedEventHandler(Button2_Clicked);
                           this.defGeneBox1.ButtonClicked += new DefGeneBox.ButtonClickedEventHandler(Button1_Clicked);
                           this.defGeneBox2.ButtonClicked += new DefGeneBox.ButtonClickedEventHandler(Button2_Clicked);
-
+                      }
                   }
               );
         }
