@@ -168,6 +168,7 @@ namespace AlleTo
                                       LoadGeneBox();
                                   return;
                               }
+                              failcount = 0;
                           }
                       }
                           // The click handlers start playback from these IDs, so they must change
