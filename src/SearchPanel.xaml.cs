@@ -159,19 +159,20 @@ namespace AlleTo
             textBlock3.Text = "";
             textBlock4.Text = "";
             image1.Source = null;
+            // The text box is read here and the radio buttons inside the dispatcher call, because
+            // WPF controls may only be touched on the UI thread.
+            Parameters parameter = new Parameters();
+            parameter.Add("search_text", textBox1.Text.Trim());
+            string requestUrl = ConnectionBase.ConstructUrlWithParameters("http://music.douban.com/subject_search", parameter);
 
             ThreadPool.QueueUserWorkItem((state) =>
                 {
+                    // The request runs on the pool thread, so the window stays responsive while
+                    // it waits.
+                    ConnectionBase conn = new ConnectionBase();
+                    string rawresult = conn.Get(requestUrl);
                     this.Dispatcher.Invoke(new Action(() =>
                         {
-                            Parameters parameter = new Parameters();
-                            // The text box and radio buttons are read inside the dispatcher call
-                            // because WPF controls may only be touched on the UI thread.
-                            parameter.Add("search_text", textBox1.Text.Trim());
-                            string requestUrl = ConnectionBase.ConstructUrlWithParameters("http://music.douban.com/subject_search", parameter);
-                            ConnectionBase conn = new ConnectionBase();
-
-                            string rawresult = conn.Get(requestUrl);
                             if (string.IsNullOrEmpty(rawresult))
                             {
                                 textBlock1.Text = "搜索失败，请检查网络或者尝试重新搜索！";
