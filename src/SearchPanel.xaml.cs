@@ -150,7 +150,7 @@ namespace AlleTo
 
         /// <summary>
         /// Clears the old result first, so a failed or empty search doesn't leave the previous
-        /// picture and text on screen.
+        /// picture and text on screen, or the listen button for the previous result.
         /// </summary>
         public void button1_Click(object sender, RoutedEventArgs e)
         {
@@ -159,6 +159,8 @@ namespace AlleTo
             textBlock3.Text = "";
             textBlock4.Text = "";
             image1.Source = null;
+            button2.IsEnabled = false;
+            button2.Opacity = 0;
             // The text box is read here and the radio buttons inside the dispatcher call, because
             // WPF controls may only be touched on the UI thread.
             Parameters parameter = new Parameters();
