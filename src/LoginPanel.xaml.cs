@@ -21,7 +21,17 @@ namespace AlleTo {
             if (AlleTo.Properties.Settings.Default.RememberUserInfo)
             {
                 textBox1.Text = AlleTo.Properties.Settings.Default.UserID;
-                passwordBox1.Password = AlleTo.Properties.Settings.Default.UserPassword;
+                // The password is kept encrypted for this Windows user. A value that doesn't
+                // decrypt, such as an empty one or one saved in plain text before, is used as it is.
+                try
+                {
+                    passwordBox1.Password = System.Text.Encoding.UTF8.GetString(System.Security.Cryptography.ProtectedData.Unprotect(
+                        Convert.FromBase64String(AlleTo.Properties.Settings.Default.UserPassword), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
+                }
+                catch
+                {
+                    passwordBox1.Password = AlleTo.Properties.Settings.Default.UserPassword;
+                }
             }
             this.Loaded += new System.Windows.RoutedEventHandler(this.UpdateCaptcha);
         }
@@ -97,7 +107,8 @@ namespace AlleTo {
                         if (defCheckBox2.isChecked)
                         {
                             AlleTo.Properties.Settings.Default.UserID = textBox1.Text;
-                            AlleTo.Properties.Settings.Default.UserPassword = passwordBox1.Password;
+                            AlleTo.Properties.Settings.Default.UserPassword = Convert.ToBase64String(System.Security.Cryptography.ProtectedData.Protect(
+                                System.Text.Encoding.UTF8.GetBytes(passwordBox1.Password), null, System.Security.Cryptography.DataProtectionScope.CurrentUser));
                             AlleTo.Properties.Settings.Default.Save();
                         }
                         else
