@@ -156,6 +156,7 @@ namespace AlleTo
                         {
                             mwnd.stackPanel1.Children.Clear();
                             mwnd.stackPanel1.Children.Add(mwnd.stackPanel2);
+                            mwnd.stackPanel1.Children.Add(mwnd.stackPanel3);
                         }));
                     playerpanel.getsong.Next();
                     

@@ -326,6 +326,7 @@ namespace AlleTo
             MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
+            window.stackPanel1.Children.Add(window.stackPanel3);
             PlayerPanel player = (PlayerPanel)window.stackPanel3.Children[0];
             player.getsong.Next(true);
         }
@@ -337,6 +338,7 @@ namespace AlleTo
             MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
+            window.stackPanel1.Children.Add(window.stackPanel3);
             PlayerPanel player = (PlayerPanel)window.stackPanel3.Children[0];
             player.getsong.Next(true);
         }
@@ -348,6 +350,7 @@ namespace AlleTo
             MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
+            window.stackPanel1.Children.Add(window.stackPanel3);
             PlayerPanel player = (PlayerPanel)window.stackPanel3.Children[0];
             player.getsong.Next(true);
         }
@@ -359,6 +362,7 @@ namespace AlleTo
             MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
+            window.stackPanel1.Children.Add(window.stackPanel3);
             PlayerPanel player = (PlayerPanel)window.stackPanel3.Children[0];
             player.getsong.Next(true);
         }

@@ -309,8 +309,8 @@ namespace AlleTo
 
         /// <summary>
         /// Switches playback to the search result. currentchannel and GenePanel.context are set
-        /// before Next() so the next song request uses this payload. stackPanel3 is left out of the
-        /// main panel, and its first child must be the PlayerPanel or the cast throws.
+        /// before Next() so the next song request uses this payload. The main panel gets back its
+        /// two normal panels, and stackPanel3's first child must be the PlayerPanel or the cast throws.
         /// </summary>
         private void button2_Click(object sender, RoutedEventArgs e)
         {
@@ -319,6 +319,7 @@ namespace AlleTo
             MainWindow mwnd = (MainWindow)Application.Current.MainWindow;
             mwnd.stackPanel1.Children.Clear();
             mwnd.stackPanel1.Children.Add(mwnd.stackPanel2);
+            mwnd.stackPanel1.Children.Add(mwnd.stackPanel3);
             PlayerPanel playerpanel = (PlayerPanel)mwnd.stackPanel3.Children[0];
             playerpanel.getsong.Next();
         }
