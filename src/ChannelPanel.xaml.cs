@@ -128,10 +128,11 @@ namespace AlleTo
 
         /// <summary>
         /// MouseMove fires repeatedly while the pointer moves over the arrow, so each movement
-        /// steps the list by one.
+        /// steps the list by one. At either end of the list startTag stays where it is.
         /// </summary>
         private void label5_MouseMove(object sender, MouseEventArgs e)
         {
+            if (startTag <= 0) return;
             startTag--;
             LoadAlb(startTag);
 
@@ -139,6 +140,7 @@ namespace AlleTo
 
         private void label6_MouseMove(object sender, MouseEventArgs e)
         {
+            if (startTag >= new ChannelList().ChannelCounts[0] - 5) return;
             startTag++;
             LoadAlb(startTag);
         }
