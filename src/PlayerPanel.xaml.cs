@@ -683,7 +683,7 @@ namespace AlleTo
             if (mwnd.stackPanel1.Children.Count == 1 && mwnd.Width < 400)
             {
                 MiniPanel mp = (MiniPanel)mwnd.stackPanel1.Children[0];
-                mp.image3.ToolTip = image6.ToolTip;
+                mp.image4.ToolTip = image6.ToolTip;
             }
         }
 
