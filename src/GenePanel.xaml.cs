@@ -239,20 +239,20 @@ namespace AlleTo
                                 {
                                     string gene = match.Groups[i].Value;
                                     Match muggyid = Regex.Match(gene, "id=\\\"gid\\\" value=\\\"([^\\\"]+)\\\"");
-                                    geneinfo[i].GeneID = muggyid.Groups[0].Value;
+                                    geneinfo[i].GeneID = muggyid.Groups[1].Value;
                                     Match nickname = Regex.Match(gene, "alt=\\\"([^\\\"]+)\\\"");
-                                    geneinfo[i].NickName = nickname.Groups[0].Value;
+                                    geneinfo[i].NickName = nickname.Groups[1].Value;
                                     Match photo = Regex.Match(gene, "src=\\\"([^\\\"]+)\\\"");
-                                    geneinfo[i].Photo = photo.Groups[0].Value;
+                                    geneinfo[i].Photo = photo.Groups[1].Value;
                                     Match userid = Regex.Match(gene, "<a class=\\\"user-info-name\\\" href=\\\"/muggy/([^\\\"]+)\\\">");
-                                    geneinfo[i].UserID = userid.Groups[0].Value;
+                                    geneinfo[i].UserID = userid.Groups[1].Value;
                                     Match singername = Regex.Match(gene, "<a class=\\\"user-info-name\\\" href=\\\"/muggy/([^\\\"]+)\\\">");
                                     for (int j = 0; j < 7; j++)
                                     {
                                         geneinfo[i].SingerName.Add(singername.Groups[i].Value);
                                     }
                                     Match radioID = Regex.Match(gene, "<a href=\\\"http://douban.fm/?context=channel:0|muggy:([^\\\"]+)\\\" target=\\\"_blank\\\"></a>");
-                                    geneinfo[i].UserID = radioID.Groups[0].Value;
+                                    geneinfo[i].RadioID = radioID.Groups[1].Value;
                                 }
                             }
                         }
