@@ -190,7 +190,11 @@ namespace AlleTo
         private void NextCompleted(object sender, Song currentsong)
         {
             // Can be raised off the UI thread, so all control updates go through the dispatcher.
-            // Clearing label6 brings the song info back after a load-failure message.
+            // Clearing label6 brings the song info back after a load-failure message. The three
+            // follow searches run before it, so the window doesn't wait for them.
+            bool canfollowmusician = SearchPanel.CanFollowMusician(currentsong.artist);
+            bool canfollowalbum = SearchPanel.CanFollowAlbum(currentsong.albumtitle);
+            bool canfollowmv = SearchPanel.CanFollowMV(currentsong.title, currentsong.artist);
             this.Dispatcher.BeginInvoke(new Action(() =>
             {
                 label6.Opacity = 0;
@@ -199,11 +203,11 @@ namespace AlleTo
                 label3.Content = currentsong.title;
                 // A child count of 2 means the icon is currently shown; a count of 1 means it has
                 // been removed.
-                if (!SearchPanel.CanFollowMusician(currentsong.artist)) { if (this.stackPanel1.Children.Count == 2) this.stackPanel1.Children.Remove(this.image14); }
+                if (!canfollowmusician) { if (this.stackPanel1.Children.Count == 2) this.stackPanel1.Children.Remove(this.image14); }
                 else if (this.stackPanel1.Children.Count == 1) this.stackPanel1.Children.Add(this.image14);
-                if (!SearchPanel.CanFollowAlbum(currentsong.albumtitle)) { if (this.stackPanel2.Children.Count == 2) this.stackPanel2.Children.Remove(this.image15); }
+                if (!canfollowalbum) { if (this.stackPanel2.Children.Count == 2) this.stackPanel2.Children.Remove(this.image15); }
                 else if (this.stackPanel2.Children.Count == 1) this.stackPanel2.Children.Add(this.image15);
-                if (!SearchPanel.CanFollowMV(currentsong.title, currentsong.artist)) { if (this.stackPanel3.Children.Count == 2) this.stackPanel3.Children.Remove(this.image16); }
+                if (!canfollowmv) { if (this.stackPanel3.Children.Count == 2) this.stackPanel3.Children.Remove(this.image16); }
                 else if (this.stackPanel3.Children.Count == 1) this.stackPanel3.Children.Add(this.image16);
 
                 mwnd.Title = GetSongList.currentchannel.channelName + "MHz--" + currentsong.artist + "--" + currentsong.title;
