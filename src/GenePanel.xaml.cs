@@ -129,9 +129,10 @@ namespace AlleTo
 
                           if (ss == null)
                           {
-                              // failcount is shared by both failure paths. Retries recurse on the
-                              // same pool thread. The fourth consecutive failure shows the
-                              // message, stops retrying and resets the counter.
+                              // failcount is shared by both failure paths. A retry queues a new
+                              // load, which starts once this one has returned. The fourth
+                              // consecutive failure shows the message, stops retrying and resets
+                              // the counter.
                               failcount++;
                               if (failcount > 3)
                               {
