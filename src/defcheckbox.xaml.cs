@@ -32,15 +32,15 @@ namespace AlleTo
                 // The margin jumps to the new spot at once, while the storyboard starts the
                 // translation 35 px back at the old spot and runs it to 0 in 0.2 s, so the knob
                 // appears to slide.
-                Storyboard policy = (Storyboard)this.Resources["On2Off"];
-                policy.Begin();
+                Storyboard storyboard = (Storyboard)this.Resources["On2Off"];
+                storyboard.Begin();
                 label3.Margin = new Thickness(0, 0, 35, 0);
             }
             else
             {
                 isChecked = true;
-                Storyboard policy = (Storyboard)this.Resources["Off2On"];
-                policy.Begin();
+                Storyboard storyboard = (Storyboard)this.Resources["Off2On"];
+                storyboard.Begin();
                 label3.Margin = new Thickness(35, 0, 0, 0);
             }
         }

@@ -49,8 +49,8 @@ namespace AlleTo
         {
             // AutoReverse brings the scale back to 1, so each hover is a 0.3 s pulse rather than a
             // lasting enlargement.
-            Storyboard policy = (Storyboard)this.Resources["gridScale"];
-            policy.Begin();
+            Storyboard storyboard = (Storyboard)this.Resources["gridScale"];
+            storyboard.Begin();
        }
     }
 }
