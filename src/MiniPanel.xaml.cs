@@ -32,7 +32,7 @@ namespace AlleTo
             mwnd.stackPanel1.Children.Clear();
             mwnd.stackPanel1.Children.Add(mwnd.stackPanel2);
             mwnd.stackPanel1.Children.Add(mwnd.stackPanel3);
-            mwnd.Height = (double)256; mwnd.Width = (double)512;
+            mwnd.Height = 256; mwnd.Width = 512;
             mwnd.Topmost = false; mwnd.Left = SystemParameters.WorkArea.Width / 2 - 256; mwnd.Top = SystemParameters.WorkArea.Height / 2 - 128;
             mwnd.taskbar1.ThumbnailClipMargin = new Thickness(0, 0, 256, 0);
         }
