@@ -20,10 +20,10 @@ namespace AlleTo {
         /// </summary>
         private void Grid_MouseLeave(object sender, MouseEventArgs e) {
             // The cast throws if the application's main window is not a MainWindow.
-            MainWindow r = (MainWindow)Application.Current.MainWindow;
-            r.stackPanel1.Children.Clear();
-            r.stackPanel1.Children.Add(r.stackPanel2);
-            r.stackPanel1.Children.Add(r.stackPanel3);
+            MainWindow mwnd = (MainWindow)Application.Current.MainWindow;
+            mwnd.stackPanel1.Children.Clear();
+            mwnd.stackPanel1.Children.Add(mwnd.stackPanel2);
+            mwnd.stackPanel1.Children.Add(mwnd.stackPanel3);
         }
         
         private void Hyperlink_Click(object sender, RoutedEventArgs e) {

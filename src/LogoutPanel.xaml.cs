@@ -19,12 +19,12 @@ namespace AlleTo
             // Only when signed in; otherwise the sign-in panel stays shown.
             if (LoginPanel.HasLoginOn)
             {
-                MainWindow m = Application.Current.MainWindow as MainWindow;
+                MainWindow mwnd = Application.Current.MainWindow as MainWindow;
                 // Clearing first detaches stackPanel2 and stackPanel3, since adding an element
                 // that still has a parent throws.
-                m.stackPanel1.Children.Clear();
-                m.stackPanel1.Children.Add(m.stackPanel2);
-                m.stackPanel1.Children.Add(m.stackPanel3);
+                mwnd.stackPanel1.Children.Clear();
+                mwnd.stackPanel1.Children.Add(mwnd.stackPanel2);
+                mwnd.stackPanel1.Children.Add(mwnd.stackPanel3);
             }
         }
 
@@ -34,10 +34,10 @@ namespace AlleTo
             ConnectionBase.cc = new System.Net.CookieContainer(1000, 1000, 100000);
             ConnectionBase.SaveCookies();
             LoginPanel.HasLoginOn = false;
-            MainWindow m = Application.Current.MainWindow as MainWindow;
-            m.stackPanel1.Children.Clear();
-            LoginPanel stackPanel1 = new LoginPanel();
-            m.stackPanel1.Children.Add(stackPanel1);
+            MainWindow mwnd = Application.Current.MainWindow as MainWindow;
+            mwnd.stackPanel1.Children.Clear();
+            LoginPanel nextPanel = new LoginPanel();
+            mwnd.stackPanel1.Children.Add(nextPanel);
         }
     }
 }
