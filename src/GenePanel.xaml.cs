@@ -265,7 +265,7 @@ namespace AlleTo
         {
             // If the application's main window is not a MainWindow, the as-cast yields null and
             // the next line throws.
-            MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
+            MainWindow window = System.Windows.Application.Current.MainWindow as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
             window.stackPanel1.Children.Add(window.stackPanel3);
@@ -324,7 +324,7 @@ namespace AlleTo
             // first child must be a PlayerPanel, or the cast throws.
             GetSongList.currentchannel = new Channel(2, 0, "私人基因");
             context = "channel:0|muggy:" + radioID1;
-            MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
+            MainWindow window = System.Windows.Application.Current.MainWindow as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
             window.stackPanel1.Children.Add(window.stackPanel3);
@@ -336,7 +336,7 @@ namespace AlleTo
         {
             GetSongList.currentchannel = new Channel(2, 0, "私人基因");
             context = "channel:0|muggy:" + radioID2;
-            MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
+            MainWindow window = System.Windows.Application.Current.MainWindow as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
             window.stackPanel1.Children.Add(window.stackPanel3);
@@ -348,7 +348,7 @@ namespace AlleTo
         {
             GetSongList.currentchannel = new Channel(2, 0, "私人基因");
             context = "channel:0|muggy:" + radioID1;
-            MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
+            MainWindow window = System.Windows.Application.Current.MainWindow as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
             window.stackPanel1.Children.Add(window.stackPanel3);
@@ -360,7 +360,7 @@ namespace AlleTo
         {
             GetSongList.currentchannel = new Channel(2, 0, "私人基因");
             context = "channel:0|muggy:" + radioID2;
-            MainWindow window = (System.Windows.Application.Current.MainWindow) as MainWindow;
+            MainWindow window = System.Windows.Application.Current.MainWindow as MainWindow;
             window.stackPanel1.Children.Clear();
             window.stackPanel1.Children.Add(window.stackPanel2);
             window.stackPanel1.Children.Add(window.stackPanel3);
