@@ -18,7 +18,7 @@ namespace AlleTo
         /// <summary>
         /// True while the login panel replaces the main view, so MouseLeave doesn't tear it down.
         /// </summary>
-        public bool tag = false;
+        public bool loginShown = false;
         public ChannelPanel()
         {
             InitializeComponent();
@@ -33,7 +33,7 @@ namespace AlleTo
 
         private void Grid_MouseLeave(object sender, MouseEventArgs e)
         {
-            if (tag == false)
+            if (loginShown == false)
             {
                 MainWindow mwnd = (MainWindow)Application.Current.MainWindow;
                 mwnd.stackPanel1.Children.Clear();
@@ -49,11 +49,11 @@ namespace AlleTo
         /// </summary>
         private void LoadAlb(int startTag)
         {
-            ChannelList ArChannel = new ChannelList();
-            if (startTag <= ArChannel.ChannelCounts[0] - 5 && startTag >= 0)
+            ChannelList channellist = new ChannelList();
+            if (startTag <= channellist.ChannelCounts[0] - 5 && startTag >= 0)
             {
                 stackPanel2.Children.Clear();
-                for (int i = startTag; i <= ArChannel.ChannelCounts[0] - 1; i++)
+                for (int i = startTag; i <= channellist.ChannelCounts[0] - 1; i++)
                 {
                     DefPictureBox dpb = new DefPictureBox();
                     dpb.Tag = i;
@@ -65,7 +65,7 @@ namespace AlleTo
 
         private void label1_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            tag = false;
+            loginShown = false;
             image1.Opacity = 0.7;
             image2.Opacity = 0;
             image3.Opacity = 0;
@@ -76,7 +76,7 @@ namespace AlleTo
 
         private void label2_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            tag = false;
+            loginShown = false;
             image1.Opacity = 0;
             image2.Opacity = 0.7;
             image3.Opacity = 0;
@@ -84,14 +84,14 @@ namespace AlleTo
             label5.IsEnabled = false;
             label6.IsEnabled = false;
             stackPanel2.Children.Clear();
-            ChannelList ArChannel = new ChannelList();
-            for (int i = 0; i <= ArChannel.ChannelCounts[1] - 1; i++)
+            ChannelList channellist = new ChannelList();
+            for (int i = 0; i <= channellist.ChannelCounts[1] - 1; i++)
             {
                 DefPictureBox dpb = new DefPictureBox();
                 // Tag is the global channel index: public channels first, then themed, then
                 // personal. With 10 public and 5 themed channels, themed tags run 10 to 14 and
                 // personal tags start at 15.
-                dpb.Tag = i + ArChannel.ChannelCounts[0];
+                dpb.Tag = i + channellist.ChannelCounts[0];
                 stackPanel2.Children.Add(dpb);
             }
         }
@@ -100,7 +100,7 @@ namespace AlleTo
         {
             if (LoginPanel.HasLoginOn == false)
             {
-                tag = true;
+                loginShown = true;
                 MainWindow mwnd = (MainWindow)Application.Current.MainWindow;
 
                 mwnd.stackPanel1.Children.Clear();
@@ -109,18 +109,18 @@ namespace AlleTo
             }
             else
             {
-                tag = false;
+                loginShown = false;
                 image1.Opacity = 0;
                 image2.Opacity = 0;
                 image3.Opacity = 0.7;
                 label5.IsEnabled = false;
                 label6.IsEnabled = false;
                 stackPanel2.Children.Clear();
-                ChannelList ArChannel = new ChannelList();
-                for (int i = 0; i <= ArChannel.ChannelCounts[2] - 1; i++)
+                ChannelList channellist = new ChannelList();
+                for (int i = 0; i <= channellist.ChannelCounts[2] - 1; i++)
                 {
                     DefPictureBox dpb = new DefPictureBox();
-                    dpb.Tag = i + ArChannel.ChannelCounts[0] + ArChannel.ChannelCounts[1];
+                    dpb.Tag = i + channellist.ChannelCounts[0] + channellist.ChannelCounts[1];
                     stackPanel2.Children.Add(dpb);
                 }
             }
