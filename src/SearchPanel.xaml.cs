@@ -67,15 +67,15 @@ namespace AlleTo
             else
             {
                 string musicianinfo = collection[0].Groups[0].Value;
-                MatchCollection street = Regex.Matches(musicianinfo, "title=\"去FM收听\"");
-                if (street.Count > 0)
+                MatchCollection listenlinks = Regex.Matches(musicianinfo, "title=\"去FM收听\"");
+                if (listenlinks.Count > 0)
                 {
-                    string tempinfo = Regex.Match(musicianinfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
-                    string tempsong = Regex.Match(tempinfo, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                    string anchor = Regex.Match(musicianinfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
+                    string href = Regex.Match(anchor, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                     // Drops the first 33 characters and the last one of the link and keeps the
                     // rest as the id. A 40-character link yields the 6 characters at positions 33
                     // to 38. A link shorter than 34 characters makes Substring throw.
-                    musiciancontext = "channel:0|musician_id:" + tempsong.Substring(33, tempsong.Length - 34);
+                    musiciancontext = "channel:0|musician_id:" + href.Substring(33, href.Length - 34);
                     return true;
                 }
                 else return false;
@@ -104,15 +104,15 @@ namespace AlleTo
             else
             {
                 string albuminfo = collection[0].Groups[0].Value;
-                MatchCollection street = Regex.Matches(albuminfo, "title=\"去FM收听\"");
-                if (street.Count > 0)
+                MatchCollection listenlinks = Regex.Matches(albuminfo, "title=\"去FM收听\"");
+                if (listenlinks.Count > 0)
                 {
-                    string tempinfo = Regex.Match(albuminfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
-                    string tempsong = Regex.Match(tempinfo, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                    string anchor = Regex.Match(albuminfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
+                    string href = Regex.Match(anchor, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                     // Drops the first 32 characters and the last one of the link, so a
                     // 40-character link yields 7 characters. A link under 33 characters makes
                     // Substring throw.
-                    albumcontext = "channel:0|subject_id:" + tempsong.Substring(32, tempsong.Length - 33);
+                    albumcontext = "channel:0|subject_id:" + href.Substring(32, href.Length - 33);
                     return true;
                 }
                 else return false;
@@ -196,27 +196,27 @@ namespace AlleTo
                                     string musicianinfo = collection[0].Groups[0].Value;
 
                                     // Only the first match counts. If no answer_pic image is
-                                    // found, imgsong is empty and no picture is shown.
+                                    // found, imgurl is empty and no picture is shown.
                                     string imginfo = Regex.Match(musicianinfo, "<img.*?class=\\\"answer_pic\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
-                                    string imgsong = Regex.Match(imginfo, ".*?src=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                                    string imgurl = Regex.Match(imginfo, ".*?src=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
 
 
-                                    if (imgsong != "") image1.Source = new BitmapImage(new Uri(imgsong, UriKind.Absolute));
+                                    if (imgurl != "") image1.Source = new BitmapImage(new Uri(imgurl, UriKind.Absolute));
 
-                                    string tempinfo = Regex.Match(musicianinfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
-                                    string tempsong = Regex.Match(tempinfo, ".*?title=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
-                                    textBlock1.Text = tempsong;
+                                    string anchor = Regex.Match(musicianinfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
+                                    string title = Regex.Match(anchor, ".*?title=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                                    textBlock1.Text = title;
 
                                     // The capture stops at the first double quote or the first
                                     // </li>. Whatever follows the span, separator included, is
                                     // shown as is after the label.
-                                    string Streetinfo = Regex.Match(musicianinfo, "<span>流派</span>([^\\\"]+?)</li>", RegexOptions.IgnorePatternWhitespace).Groups[1].Value;
+                                    string Genreinfo = Regex.Match(musicianinfo, "<span>流派</span>([^\\\"]+?)</li>", RegexOptions.IgnorePatternWhitespace).Groups[1].Value;
 
                                     // When the page has no genre, a placeholder is shown instead
                                     // of an empty line.
-                                    if (string.IsNullOrEmpty(Streetinfo)) Streetinfo = "流派：暂无";
-                                    else Streetinfo = "流派" + Streetinfo.Trim();
-                                    textBlock2.Text = Streetinfo;
+                                    if (string.IsNullOrEmpty(Genreinfo)) Genreinfo = "流派：暂无";
+                                    else Genreinfo = "流派" + Genreinfo.Trim();
+                                    textBlock2.Text = Genreinfo;
 
                                     string Styleinfo = Regex.Match(musicianinfo, "<span>风格</span>([^\\\"]+?)</li>", RegexOptions.IgnorePatternWhitespace).Groups[1].Value;
 
@@ -239,14 +239,14 @@ namespace AlleTo
                                     // The listen button is shown only when the result has the FM
                                     // listen link. At opacity 0 and disabled it is hidden and
                                     // can't be clicked.
-                                    MatchCollection street = Regex.Matches(musicianinfo, "title=\"去FM收听\"");
-                                    if (street.Count > 0)
+                                    MatchCollection listenlinks = Regex.Matches(musicianinfo, "title=\"去FM收听\"");
+                                    if (listenlinks.Count > 0)
                                     {
                                         // The href comes from the same nbg anchor that supplied
                                         // the name, and the id is cut out the same way as in
                                         // CanFollowMusician.
-                                        string tempsubong = Regex.Match(tempinfo, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
-                                        context = "channel:0|musician_id:" + tempsubong.Substring(33, tempsubong.Length - 34);
+                                        string href = Regex.Match(anchor, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                                        context = "channel:0|musician_id:" + href.Substring(33, href.Length - 34);
                                         button2.IsEnabled = true;
                                         button2.Opacity = 0.6;
                                     }
@@ -269,28 +269,28 @@ namespace AlleTo
                                     string albuminfo = collection[0].Groups[0].Value;
                                     // Takes the first img in the row, whatever its class.
                                     string imginfo = Regex.Match(albuminfo, "<img.*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
-                                    string imgsong = Regex.Match(imginfo, ".*?src=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                                    string imgurl = Regex.Match(imginfo, ".*?src=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                                     
                                     // Replace swaps every spic in the URL for lpic, not just one
                                     // path segment. A row without an image shows no picture.
-                                    if (imgsong != "") image1.Source = new BitmapImage(new Uri(imgsong.Replace("spic","lpic"), UriKind.Absolute));
+                                    if (imgurl != "") image1.Source = new BitmapImage(new Uri(imgurl.Replace("spic","lpic"), UriKind.Absolute));
 
-                                    string tempinfo = Regex.Match(albuminfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
-                                    string tempsong = Regex.Match(tempinfo, ".*?title=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
-                                    textBlock1.Text = tempsong;
+                                    string anchor = Regex.Match(albuminfo, "<a.*?class=\\\"nbg\\\".*?/?>", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[0].Value;
+                                    string title = Regex.Match(anchor, ".*?title=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                                    textBlock1.Text = title;
 
                                     // The capture can't cross a double quote, so a description
                                     // containing one shows nothing.
-                                    string albuminfoatm = Regex.Match(albuminfo, "<p class=\"pl\">([^\\\"]+)</p>").Groups[1].Value;
-                                    textBlock2.Text = albuminfoatm;
+                                    string albumdetail = Regex.Match(albuminfo, "<p class=\"pl\">([^\\\"]+)</p>").Groups[1].Value;
+                                    textBlock2.Text = albumdetail;
 
-                                    MatchCollection street = Regex.Matches(albuminfo, "title=\"去FM收听\"");
-                                    if(street.Count > 0)
+                                    MatchCollection listenlinks = Regex.Matches(albuminfo, "title=\"去FM收听\"");
+                                    if(listenlinks.Count > 0)
                                     {
-                                        string tempsubong = Regex.Match(tempinfo, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
+                                        string href = Regex.Match(anchor, ".*?href=\\\"([^\\\"]+)\\\"", RegexOptions.IgnoreCase | RegexOptions.Singleline).Groups[1].Value;
                                         // Same cut as in CanFollowAlbum: the first 32 characters
                                         // and the last one are dropped.
-                                        context = "channel:0|subject_id:" + tempsubong.Substring(32, tempsubong.Length - 33);
+                                        context = "channel:0|subject_id:" + href.Substring(32, href.Length - 33);
                                         button2.IsEnabled = true;
                                         button2.Opacity = 0.6;
                                     }
