@@ -68,7 +68,6 @@ namespace AlleTo
 
         private void Elem_MouseLeave(object sender, MouseEventArgs e)
         {
-            Point pos = e.GetPosition(this);
             Image imgElem = sender as Image;
             imgElem.Opacity = sopacity;
             label1.Content = "";
