@@ -61,7 +61,7 @@ namespace AlleTo
 
         public static Brush bkbrush;//保存主界面背景刷，用于在播放下一首之前进行恢复
 
-        public static double volum = 5;//表示最后一次调节的音量
+        public static double volume = 5;//表示最后一次调节的音量
 
         /// <summary>
         /// 定义初始化方法，用于完成初始化工作，具体如下
@@ -622,16 +622,16 @@ namespace AlleTo
         /// <param name="e">传入参数没有使用，留作接口</param>
         private void image9_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            // A 0.01 threshold is used instead of equality with zero. volum keeps the last
+            // A 0.01 threshold is used instead of equality with zero. volume keeps the last
             // non-muted level (5 at start) to restore on unmute.
             if (slider1.Value > 0.01)//此处应该注意数据类型double和float在比较是否等于比较时产生的误差
             {
-                volum = slider1.Value;
+                volume = slider1.Value;
                 slider1.Value = 0.0;
             }
             else
             {
-                slider1.Value = volum;
+                slider1.Value = volume;
             }
         }
         #endregion
