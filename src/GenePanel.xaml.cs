@@ -119,15 +119,15 @@ namespace AlleTo
                           Parameters p = new Parameters();
                           p.Add("s", (page * 4).ToString());
                           p.Add("ck", "null");
-                          string ss = "";
+                          string reply = "";
                           if (cate == 0)
-                              ss = new ConnectionBase().Post("http://labs.douban.com/j/muggy/j_popular_gene", Encoding.UTF8.GetBytes(p.ToString()));
+                              reply = new ConnectionBase().Post("http://labs.douban.com/j/muggy/j_popular_gene", Encoding.UTF8.GetBytes(p.ToString()));
                           else if (cate == 1)
-                              ss = new ConnectionBase().Post("http://labs.douban.com/j/muggy/j_recent_gene", Encoding.UTF8.GetBytes(p.ToString()));
+                              reply = new ConnectionBase().Post("http://labs.douban.com/j/muggy/j_recent_gene", Encoding.UTF8.GetBytes(p.ToString()));
                           else if (cate == 2)
-                              ss = new ConnectionBase().Get("http://labs.douban.com/muggy/mine");
+                              reply = new ConnectionBase().Get("http://labs.douban.com/muggy/mine");
 
-                          if (ss == null)
+                          if (reply == null)
                           {
                               // failcount is shared by both failure paths. A retry queues a new
                               // load, which starts once this one has returned. The fourth
@@ -148,9 +148,9 @@ namespace AlleTo
                           else
                           {
                               if(cate==0||cate==1)
-                                  muggy.AddNewMuggy(ss);
+                                  muggy.AddNewMuggy(reply);
                               else if(cate==2)
-                                  muggy.AddPrivateMuggy(ss);
+                                  muggy.AddPrivateMuggy(reply);
                               geneinfo = muggy.MuggyList;
                               page++;
                               // The screen needs entries at panelpage*2 and panelpage*2+1, so
@@ -226,12 +226,12 @@ namespace AlleTo
                 (
                     (state) =>
                     {
-                        string ss = new ConnectionBase().Get("http://labs.douban.com/muggy/mine");
-                        if (string.IsNullOrEmpty(ss))
+                        string reply = new ConnectionBase().Get("http://labs.douban.com/muggy/mine");
+                        if (string.IsNullOrEmpty(reply))
                             this.Dispatcher.Invoke(new Action(() => { this.label5.Opacity = 1; this.label5.Content = "加载失败，请检查网络或者点击重试！"; }));
                         else
                         {
-                            Match match = Regex.Match(ss, "<li id=.*?class=\"gene-card\">(\\s+.*)+?\\s+</ol>", RegexOptions.IgnoreCase);
+                            Match match = Regex.Match(reply, "<li id=.*?class=\"gene-card\">(\\s+.*)+?\\s+</ol>", RegexOptions.IgnoreCase);
                             if (match.Groups.Count <= 1)
                                 this.Dispatcher.Invoke(new Action(() => { this.label5.Opacity = 1; this.label5.Content = "您还没有检测基因，也没有收藏别人的哦，还不快去！"; }));
                             else
