@@ -10,7 +10,7 @@ namespace AlleTo.SubModel {
 
         public event ButtonClickedEventHandler ButtonClicked;
 
-        private string temp = "";
+        private string savedContent = "";
 
         public DefGeneBox() {
             InitializeComponent();
@@ -19,12 +19,12 @@ namespace AlleTo.SubModel {
         private void button1_MouseEnter(object sender, System.Windows.Input.MouseEventArgs e) {
             // Saves the current label so MouseLeave can restore it after the hover text replaces
             // it.
-            temp = button1.Content.ToString();
+            savedContent = button1.Content.ToString();
             button1.Content = "收听";
         }
 
         private void button1_MouseLeave(object sender, System.Windows.Input.MouseEventArgs e) {
-            button1.Content = temp;
+            button1.Content = savedContent;
         }
 
         private void button1_Click(object sender, System.Windows.RoutedEventArgs e) {
