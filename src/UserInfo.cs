@@ -1,5 +1,3 @@
-using System.IO.Compression;
-using System.Runtime.Serialization.Json;
 namespace AlleTo
 {
     public class UserInfo
